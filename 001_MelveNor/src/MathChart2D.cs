@@ -1319,6 +1319,8 @@ namespace MelveNor
 			{
 				SetupArray();
 				m_chart.Assimptote = assym;
+				// The picture is drawn at once, as no Paint may follow the compile.
+				RePaint();
 			}
 
 			return res;
@@ -1697,9 +1699,9 @@ namespace MelveNor
 			// A zero-sized control leaves the bitmap null, so rendering and saving do nothing.
 			if(this.Width>0 && this.Height>0)
 			{
-				
+				// 32 bits a pixel: libgdiplus shows no 24-bit image on an X11 screen.
 				m_bitmap = new System.Drawing.Bitmap(this.Width, this.Height, 
-					System.Drawing.Imaging.PixelFormat.Format24bppRgb);
+					System.Drawing.Imaging.PixelFormat.Format32bppRgb);
 				// Must come before SetupArray, which samples using the chart's new work area.
 				m_chart.SetupSize(this.Width, this.Height);
 				SetupArray();

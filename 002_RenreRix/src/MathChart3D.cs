@@ -38,6 +38,12 @@ namespace RenreRix
 		private bool m_bRefresh = false;
 		private Matrix m_Matrix = new Matrix();
 
+		public MathChart3D()
+		{
+			// This call is required by the Windows.Forms Designer.
+			InitializeComponent();
+		}
+
 		/// <summary>
 		/// Unary action (sin(), cos() ...)
 		/// </summary>
@@ -346,6 +352,8 @@ namespace RenreRix
 						m_Matrix.LoadIdenty();
 						m_chart.ComputeColors();
 					}
+					// The picture is drawn at once, as no Paint may follow the compile.
+					RePaint();
 					return true;
 				}
 			}
@@ -362,6 +370,7 @@ namespace RenreRix
 						m_Matrix.LoadIdenty();
 						m_chart.ComputeColors();
 					}
+					RePaint();
 					return true;
 				}
 			}
@@ -377,6 +386,7 @@ namespace RenreRix
 						m_chart.SetupSize(this.Width, this.Height, ref g1);
 						m_Matrix.LoadIdenty();
 					}
+					RePaint();
 					return true;
 				}
 			}
@@ -2324,8 +2334,9 @@ namespace RenreRix
 			if(Width>0 && Height>0)
 			{
 				// Creating a Bitmap throws for a zero width or height, hence the guard above. The
-				// bitmap is sized from the control, which the docked picture box fills.
-				m_bitmap = new Bitmap(base.Width, base.Height, System.Drawing.Imaging.PixelFormat.Format24bppRgb);
+				// bitmap is sized from the control, which the docked picture box fills. It has 32
+				// bits a pixel, as libgdiplus shows no 24-bit image on an X11 screen.
+				m_bitmap = new Bitmap(base.Width, base.Height, System.Drawing.Imaging.PixelFormat.Format32bppRgb);
 				if(m_bitmap != null)
 				{
 					Graphics g1 = Graphics.FromImage(m_bitmap);	
@@ -2386,6 +2397,8 @@ namespace RenreRix
 		/// <param name="e"></param>
 		private void pictureBox1_MouseMove(object sender, System.Windows.Forms.MouseEventArgs e)
 		{
+			RaiseMouseMoveEvent(e.X, e.Y);
+
 			if(e.Button == MouseButtons.Left)
 			{
 				Matrix mXZRot = new Matrix();

@@ -1483,6 +1483,10 @@ namespace RenreRix
 					if (m_XCurve.Assimptote && (double.IsInfinity(x) ||double.IsNaN(x))) continue;
 					if (m_YCurve.Assimptote && (double.IsInfinity(y) ||double.IsNaN(y))) continue;
 					if (m_ZCurve.Assimptote && (double.IsInfinity(z) ||double.IsNaN(z))) continue;
+					//first derivate check Up to 50 units, so that a sample left out as an assimptote adds no length
+					if (m_XCurve.Assimptote){der = (m_XCurve.Evaluate(t+h,0) - x)/h; if (Math.Abs(der)>50) continue;}
+					if (m_YCurve.Assimptote){der = (m_YCurve.Evaluate(t+h,0) - y)/h; if (Math.Abs(der)>50) continue;}
+					if (m_ZCurve.Assimptote){der = (m_ZCurve.Evaluate(t+h,0) - z)/h; if (Math.Abs(der)>50) continue;}
 					t = (m_Tmax - m_Tmin)/I*(i+1) + m_Tmin;
 					double nx = m_XCurve.Evaluate(t,0);
 					double ny = m_YCurve.Evaluate(t,0);
@@ -1490,6 +1494,9 @@ namespace RenreRix
 					if (m_XCurve.Assimptote && (double.IsInfinity(nx) ||double.IsNaN(nx))) continue;
 					if (m_YCurve.Assimptote && (double.IsInfinity(ny) ||double.IsNaN(ny))) continue;
 					if (m_ZCurve.Assimptote && (double.IsInfinity(nz) ||double.IsNaN(nz))) continue;
+					if (m_XCurve.Assimptote){der = (m_XCurve.Evaluate(t+h,0) - nx)/h; if (Math.Abs(der)>50) continue;}
+					if (m_YCurve.Assimptote){der = (m_YCurve.Evaluate(t+h,0) - ny)/h; if (Math.Abs(der)>50) continue;}
+					if (m_ZCurve.Assimptote){der = (m_ZCurve.Evaluate(t+h,0) - nz)/h; if (Math.Abs(der)>50) continue;}
 
 					//Compute the equivalent screen coords
 					double xx = (m_Width - 2*m_sx)/(MAXX - MINX)*(x - MINX) + m_sx;

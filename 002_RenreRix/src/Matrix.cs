@@ -112,6 +112,17 @@ namespace RenreRix
             }
             return vT;
         }
+        static public Matrix operator* (Matrix A, Matrix B)
+        {
+            // Ordinary 3x3 product: (A * B) applied to v is A applied to (B applied to v).
+            Matrix C = new Matrix();
+            for (int i = 0; i < 3; i++)
+            {
+                for (int j = 0; j < 3; j++)
+                    C.m_a[i, j] = A.m_a[i, 0] * B.m_a[0, j] + A.m_a[i, 1] * B.m_a[1, j] + A.m_a[i, 2] * B.m_a[2, j];
+            }
+            return C;
+        }
         
     }
 }

@@ -174,7 +174,7 @@ namespace RenreRix
                 {
                     ptrList[i] = m_points[i].RealPoint;
                 }
-            if (m_ligthModel == LigthModel.lmMonochrome)
+            if (m_ligthModel == LigthModel.Simple)
                 g.FillPolygon(new SolidBrush(GetColor(0) ), ptrList);
             else
             {
