@@ -223,8 +223,8 @@ namespace MelveNor
 			g.SmoothingMode = SmoothingMode.None;
 			bool bData = m_X != null;
 			//GRID, ten parts each way where there is room
-			int nX = Math.Max(1, Math.Min(10, m_WorkWidth/40));
-			int nY = Math.Max(1, Math.Min(10, m_WorkHeight/30));
+			int nX = Math.Max(1, Math.Min(10, m_WorkWidth/30));
+			int nY = Math.Max(1, Math.Min(10, m_WorkHeight/25));
 			Pen gridPen = new Pen(m_colorGrid, 1);
 			Font font = new Font("ARIAL", 7);
 			Brush textBrush = new SolidBrush(m_colorAxis);
