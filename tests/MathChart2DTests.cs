@@ -40,6 +40,20 @@ namespace Charts.Tests
 			return line;
 		}
 
+		/// <summary>The smallest rectangle around the line's pixels, edges included.</summary>
+		private static Rectangle Bounds(List<Point> line)
+		{
+			int left = int.MaxValue, right = 0, top = int.MaxValue, bottom = 0;
+			foreach (Point p in line)
+			{
+				left = Math.Min(left, p.X);
+				right = Math.Max(right, p.X);
+				top = Math.Min(top, p.Y);
+				bottom = Math.Max(bottom, p.Y);
+			}
+			return Rectangle.FromLTRB(left, top, right, bottom);
+		}
+
 		/// <summary>The middle row of the line in a column.</summary>
 		private static double RowAt(List<Point> line, int column)
 		{
@@ -76,13 +90,8 @@ namespace Charts.Tests
 			MathChart2D chart = Direct("x*x");
 			Assert.Equal("x*x", chart.GetDirect());
 			List<Point> line = Line(Picture(chart));
-			int left = line[0].X, right = line[line.Count - 1].X;
-			int top = int.MaxValue, bottom = 0;
-			foreach (Point p in line)
-			{
-				top = Math.Min(top, p.Y);
-				bottom = Math.Max(bottom, p.Y);
-			}
+			Rectangle b = Bounds(line);
+			int left = b.Left, right = b.Right, top = b.Top, bottom = b.Bottom;
 			// y = 0 at the middle, at the bottom; y = 0.25 at x = -0.5, a quarter of the way up
 			Assert.InRange(RowAt(line, (left + right) / 2), bottom - 3, bottom);
 			Assert.InRange(RowAt(line, (3 * left + right) / 4), bottom - (bottom - top) / 4.0 - 3, bottom - (bottom - top) / 4.0 + 3);
@@ -95,15 +104,8 @@ namespace Charts.Tests
 		{
 			List<Point> line = Line(picture);
 			Assert.True(line.Count > 500);
-			int left = int.MaxValue, right = 0, top = int.MaxValue, bottom = 0;
-			foreach (Point p in line)
-			{
-				left = Math.Min(left, p.X);
-				right = Math.Max(right, p.X);
-				top = Math.Min(top, p.Y);
-				bottom = Math.Max(bottom, p.Y);
-			}
-			double cx = (left + right) / 2.0, cy = (top + bottom) / 2.0, rx = (right - left) / 2.0, ry = (bottom - top) / 2.0;
+			Rectangle b = Bounds(line);
+			double cx = (b.Left + b.Right) / 2.0, cy = (b.Top + b.Bottom) / 2.0, rx = b.Width / 2.0, ry = b.Height / 2.0;
 			foreach (Point p in line)
 			{
 				double d = Math.Sqrt((p.X - cx) * (p.X - cx) / (rx * rx) + (p.Y - cy) * (p.Y - cy) / (ry * ry));
@@ -162,13 +164,8 @@ namespace Charts.Tests
 		{
 			MathChart2D chart = Direct("1/x");
 			List<Point> line = Line(Picture(chart));
-			int top = int.MaxValue, bottom = 0;
-			foreach (Point p in line)
-			{
-				top = Math.Min(top, p.Y);
-				bottom = Math.Max(bottom, p.Y);
-			}
-			int centre = (line[0].X + line[line.Count - 1].X) / 2, middle = (top + bottom) / 2;
+			Rectangle b = Bounds(line);
+			int top = b.Top, bottom = b.Bottom, centre = (b.Left + b.Right) / 2, middle = (top + bottom) / 2;
 			// both branches reach the top and the bottom, but nothing joins them across x = 0
 			Assert.Empty(line.FindAll(p => Math.Abs(p.X - centre) <= 3 && Math.Abs(p.Y - middle) <= 15));
 			Assert.NotEmpty(line.FindAll(p => p.X < centre && p.Y > bottom - 3));

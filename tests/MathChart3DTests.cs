@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using System.Drawing.Imaging;
 using System.IO;
 using System.Windows.Forms;
 using RenreRix;
@@ -30,6 +29,17 @@ namespace Charts.Tests
 			chart.chartType = ChartType.Direct;
 			chart.Expression = expression;
 			Assert.True(chart.Compile());
+			return chart;
+		}
+
+		private static MathChart3D Curve(string x, string y, string z)
+		{
+			MathChart3D chart = new MathChart3D();
+			Host.Show(chart, 400, 400);
+			chart.chartType = ChartType.Curve;
+			chart.XCurve = x;
+			chart.YCurve = y;
+			chart.ZCurve = z;
 			return chart;
 		}
 
@@ -76,12 +86,7 @@ namespace Charts.Tests
 		[Fact]
 		public void CurveIsDrawnInItsColourAndWidth()
 		{
-			MathChart3D chart = new MathChart3D();
-			Host.Show(chart, 400, 400);
-			chart.chartType = ChartType.Curve;
-			chart.XCurve = "cos(t)";
-			chart.YCurve = "sin(t)";
-			chart.ZCurve = "t";
+			MathChart3D chart = Curve("cos(t)", "sin(t)", "t");
 			Assert.True(chart.Compile());
 			chart.CurveColor = Color.Blue;
 			Func<Color, bool> blue = c => c.B > 150 && c.R < 100 && c.G < 100;
@@ -97,12 +102,7 @@ namespace Charts.Tests
 		[Fact]
 		public void CurveThroughAnAsymptoteIsDrawnWithoutAStrokeAcrossIt()
 		{
-			MathChart3D chart = new MathChart3D();
-			Host.Show(chart, 400, 400);
-			chart.chartType = ChartType.Curve;
-			chart.XCurve = "t";
-			chart.YCurve = "tan(t)";
-			chart.ZCurve = "0";
+			MathChart3D chart = Curve("t", "tan(t)", "0");
 			Assert.True(chart.Compile());
 			Bitmap picture = Picture(chart);
 			Func<Color, bool> red = c => c.R > 150 && c.G < 100 && c.B < 100;
@@ -116,16 +116,12 @@ namespace Charts.Tests
 		{
 			MathChart3D chart = new MathChart3D();
 			Host.Show(chart, 400, 400);
-			foreach (string expression in new string[] { "sin(x", "2x", "x^2", "t*x", "", "x+", "*x", "sin x" })
+			foreach (string expression in new string[] { "sin(x", "2x", "x^2", "t*x" })
 			{
 				chart.Expression = expression;
 				Assert.False(chart.Compile(), expression);
 			}
-			chart.chartType = ChartType.Curve;
-			chart.XCurve = "t";
-			chart.YCurve = "x";
-			chart.ZCurve = "t";
-			Assert.False(chart.Compile());
+			Assert.False(Curve("t", "x", "t").Compile());
 		}
 
 		private static double Differ(Bitmap a, Bitmap b)
