@@ -11,8 +11,11 @@ namespace Charts.Tests
 	/// </summary>
 	internal static class Formats
 	{
-		public static void Check(Func<string, int, bool> saveChart)
+		/// <summary>Before it is shown the chart has no picture to save; once shown, each type is written.</summary>
+		public static void Check(System.Windows.Forms.Control chart, Func<string, int, bool> saveChart)
 		{
+			Assert.False(saveChart(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString()), 4));
+			Host.Show(chart, 400, 400);
 			ImageFormat[] expected = { ImageFormat.Bmp, ImageFormat.Jpeg, ImageFormat.Gif, ImageFormat.Tiff, ImageFormat.Png, ImageFormat.Bmp };
 			int[] types = { 0, 1, 2, 3, 4, 9 };
 			for (int i = 0; i < types.Length; i++)

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Drawing;
-using System.IO;
 using System.Windows.Forms;
 using MelveNor;
 using Xunit;
@@ -208,10 +207,7 @@ namespace Charts.Tests
 		public void SaveChartWritesEachFormat()
 		{
 			MathChart2D chart = new MathChart2D();
-			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-			Assert.False(chart.SaveChart(path, 4));
-			Host.Show(chart, 420, 320);
-			Formats.Check(chart.SaveChart);
+			Formats.Check(chart, chart.SaveChart);
 		}
 
 		[Fact]

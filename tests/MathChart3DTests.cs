@@ -1,6 +1,5 @@
 using System;
 using System.Drawing;
-using System.IO;
 using System.Windows.Forms;
 using RenreRix;
 using Xunit;
@@ -224,10 +223,7 @@ namespace Charts.Tests
 		public void SaveChartWritesEachFormat()
 		{
 			MathChart3D chart = new MathChart3D();
-			string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString());
-			Assert.False(chart.SaveChart(path, 4));
-			Host.Show(chart, 400, 400);
-			Formats.Check(chart.SaveChart);
+			Formats.Check(chart, chart.SaveChart);
 		}
 
 		[Fact]
