@@ -146,7 +146,7 @@ namespace Charts.Tests
 		{
 			MathChart2D chart = Direct("x");
 			Bitmap before = Picture(chart);
-			foreach (string expression in new string[] { "sin(x", "x)", "2x", "x^2", "x*-1", "+x", "x/", "t", "sin x", "" })
+			foreach (string expression in new string[] { "sin(x", "x)", "2x", "x^2", "x*-1", "+x", "x/", "t", "sin x", "", "2*(sinn(x))", "(sinn(x))+1", "x- ", "x* -1" })
 			{
 				chart.SetDirect(expression);
 				Assert.False(chart.Compile(), expression);

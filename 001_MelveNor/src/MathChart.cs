@@ -217,6 +217,7 @@ namespace MelveNor
 				Rectangle rect = new Rectangle(0, 0, Math.Max(1, m_Width), Math.Max(1, m_Height));
 				Brush myGradient = new LinearGradientBrush(rect, c1, c2, LinearGradientMode.Vertical);
 				g.FillRectangle(myGradient, rect);
+				myGradient.Dispose();
 			}
 			if (m_WorkWidth == 0 || m_WorkHeight == 0) return;
 

@@ -301,7 +301,7 @@ namespace MelveNor
 				Term_Base right=null;		// Результат с учетом типа операции
 				// The text was upper-cased by Compile, so the argument name is upper-cased too
 				// before it is compared.
-				string Arg = m_sArg.ToUpper();
+				string Arg = m_sArg.ToUpperInvariant();
 				bool sign = false;
 				while(current<Expression.Length)
 				{
@@ -1125,10 +1125,13 @@ namespace MelveNor
 							// the second operand for the pending operator.
 							term = Recource(Expression,current+1, out end);
 							right = term;
+							// a bracket that cannot be parsed fails the whole expression
+							if(term==null) break;
 						}
 						else
 						{
 							term2 = Recource(Expression, current+1, out end);
+							if(term2==null) { right = null; break; }
 						}
 						current = end;
 						if(term2!=null)
@@ -1167,7 +1170,8 @@ namespace MelveNor
 			private bool IsCorrect()
 			{
 				// проверка корректности выражения
-				string Expr = m_Expression.ToUpper();
+				// The text is checked as Compile parses it, without spaces.
+				string Expr = m_Expression.Replace(" ","").ToUpper();
 				if(Expr.Length<1) return false;
 				char [] del1={'('};
 				char [] del2={')'};
@@ -1240,7 +1244,7 @@ namespace MelveNor
 				m_Assimptote = false;
 				// ExtractNumber and ExtractFunction read m_InternalExp by index, so it must hold
 				// exactly the string passed to Recource, with spaces removed and upper-cased.
-				m_InternalExp= Expr.ToUpper();
+				m_InternalExp= Expr.ToUpperInvariant();
 				m_term = Recource(m_InternalExp,0,out pos);
 				m_bCompiled = (m_term!=null);
 
@@ -1678,7 +1682,7 @@ namespace MelveNor
 			m_Direct.Argument = "x";
 			m_ParametricX.Argument  = m_ParametricY.Argument = "t";
 			m_Polar.Argument = "t";
-			m_chart.chartType = ChartType.Direct;
+			m_chart.chartType = m_ChartType;
 		}
 
 		private void Render()
@@ -1688,6 +1692,7 @@ namespace MelveNor
 
 			System.Drawing.Graphics gr = System.Drawing.Graphics.FromImage(m_bitmap);
 			m_chart.Render(ref gr);
+			gr.Dispose();
 			// Assigning the image shows the bitmap just drawn in the picture box.
 			pictureBox1.Image = this.m_bitmap;
 
