@@ -42,7 +42,7 @@ namespace Charts.Tests
 		{
 			MathChart3D.TermManager manager = new MathChart3D.TermManager();
 			manager.AddVariable("X");
-			foreach (string expression in new string[] { "", "(x", "x)", "+x", "x*", "x-", "x*-1", "2x", "x^2", "x;1", "x=1", "(*x)", "(x+)", "z", "sinx", "sin", "x2" })
+			foreach (string expression in new string[] { "", "(x", "x)", "+x", "x*", "x-", "x*-1", "2x", "x^2", "x;1", "x=1", "(*x)", "(x+)", "z", "sinx", "sin", "x2", "2*(sinn(x))", "(sinn(x))+1", "x- ", "x* -1" })
 			{
 				manager.Expression = expression;
 				Assert.False(manager.Compile(), expression);

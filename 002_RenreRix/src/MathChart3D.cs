@@ -349,6 +349,7 @@ namespace RenreRix
 						Graphics g1 = Graphics.FromImage(m_bitmap);	
 
 						m_chart.SetupSize(this.Width, this.Height, ref g1);
+						g1.Dispose();
 						m_Matrix.LoadIdenty();
 						m_chart.ComputeColors();
 					}
@@ -367,6 +368,7 @@ namespace RenreRix
 						Graphics g1 = Graphics.FromImage(m_bitmap);	
 
 						m_chart.SetupSize(this.Width, this.Height, ref g1);
+						g1.Dispose();
 						m_Matrix.LoadIdenty();
 						m_chart.ComputeColors();
 					}
@@ -384,6 +386,7 @@ namespace RenreRix
 						Graphics g1 = Graphics.FromImage(m_bitmap);	
 
 						m_chart.SetupSize(this.Width, this.Height, ref g1);
+						g1.Dispose();
 						m_Matrix.LoadIdenty();
 					}
 					RePaint();
@@ -530,6 +533,7 @@ namespace RenreRix
 					Graphics g1 = Graphics.FromImage(m_bitmap);
 
 					m_chart.SetupSize(this.Width, this.Height, ref g1);
+					g1.Dispose();
 					// m_Matrix is replayed after SetupSize so that the chart keeps the orientation
 					// reached by earlier rotations.
 					m_chart.Transform(m_Matrix);
@@ -557,6 +561,7 @@ namespace RenreRix
 					Graphics g1 = Graphics.FromImage(m_bitmap);
 
 					m_chart.SetupSize(this.Width, this.Height, ref g1);
+					g1.Dispose();
 					m_chart.Transform(m_Matrix);
 					m_chart.PrepareSquare();
 				}
@@ -582,6 +587,7 @@ namespace RenreRix
 					Graphics g1 = Graphics.FromImage(m_bitmap);
 
 					m_chart.SetupSize(this.Width, this.Height, ref g1);
+					g1.Dispose();
 					m_chart.Transform(m_Matrix);
 					m_chart.PrepareSquare();
 				}
@@ -2002,9 +2008,19 @@ namespace RenreRix
 						{
 							oldterm = Recource(Expression, i+1, out npos);
 							terms = oldterm;
+							// a parenthesis that cannot be parsed fails the whole equation
+							if(oldterm == null)
+								break;
 						}
 						else
+						{
 							term = Recource(Expression, i+1, out npos);
+							if(term == null)
+							{
+								terms = null;
+								break;
+							}
+						}
 
 						i = npos;
 						if(term != null)
@@ -2041,7 +2057,8 @@ namespace RenreRix
 			/// <returns></returns>
 			private bool IsCorrect()
 			{
-				string Expression = m_Expression.ToUpper();
+				// The text is checked as Compile parses it, without spaces.
+				string Expression = m_Expression.Replace(" ", "").ToUpper();
 
 				if(Expression.Length<1)
 					return false;
@@ -2196,7 +2213,7 @@ namespace RenreRix
 
 				// Uppercasing lets "sin(x)" match the uppercase function names and the uppercase
 				// variables registered in Load.
-				m_InternalExp = sExp.ToUpper();
+				m_InternalExp = sExp.ToUpperInvariant();
 
 				m_term = Recource(m_InternalExp, 0, out nEndPos);
 
@@ -2347,6 +2364,7 @@ namespace RenreRix
 					m_chart.SetupCurve(ref m_XCurve, ref m_YCurve, ref m_ZCurve);	
 
 					m_chart.SetupSize(this.Width, this.Height, ref g1);									
+					g1.Dispose();
 					m_chart.PrepareSquare();
 				}
 			}
@@ -2371,6 +2389,7 @@ namespace RenreRix
 				return;
 			Graphics g1 = Graphics.FromImage(m_bitmap);					
 			m_chart.Render(ref g1);												
+			g1.Dispose();
 			pictureBox1.Image = m_bitmap;
 
 			// Rendering from Paint leaves this false, so only rotations force the picture box to

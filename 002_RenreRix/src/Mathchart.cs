@@ -314,13 +314,18 @@ namespace RenreRix
 			{
 				for (int j = 0; j < m_square.DimY - 1; j++)
 				{
+					// Only cells with four visible corners have triangles, and the first of
+					// them holds corner (i+1,j) second; other cells take no slot.
+					MyTriangle Next = (MyTriangle)m_triangles.GetMy3DObject(nSqr+1);
+					if ((object)Next==null || !object.ReferenceEquals(Next.GetPoint(1), m_square.GetPoint(i+1,j)))
+						continue;
 					nSqr++;
 					MyTriangle Tr1 = (MyTriangle)m_triangles.GetMy3DObject(nSqr);
-					if (Tr1!=null)
+					if ((object)Tr1!=null)
 						m_square.SetColors(i,j,ref Tr1, 0);
 					nSqr++;
 					MyTriangle Tr2 = (MyTriangle)m_triangles.GetMy3DObject(nSqr);
-					if (Tr2!=null)
+					if ((object)Tr2!=null)
 						m_square.SetColors(i,j,ref Tr2, 1);
 				}
 			}
@@ -340,7 +345,8 @@ namespace RenreRix
 				// The background colour is normalised to a direction and moved 40 units along it
 				// each way, giving a lighter top and a darker bottom. For white, F is about 441.7
 				// and each channel shifts by about 23.1, so c1 clamps to 255 and c2 becomes 231.
-				double F = Math.Sqrt(R*R + G*G + B*B);
+				// Black has no direction, so F is kept at least 1 and both ends stay black.
+				double F = Math.Max(1, Math.Sqrt(R*R + G*G + B*B));
 				double r = R/F;
 				double g1 = G/F;
 				double b = B/F;
@@ -371,6 +377,7 @@ namespace RenreRix
 				Brush myGradient = new System.Drawing.Drawing2D.LinearGradientBrush(rect,
 					c1,c2,System.Drawing.Drawing2D.LinearGradientMode.Vertical);
 				g.FillRectangle(myGradient,0,0,m_Width,m_Height);
+				myGradient.Dispose();
 			}
 			//render all of the Objects
 			foreach( My3DObject my in m_SortedList)
@@ -1510,13 +1517,14 @@ namespace RenreRix
 					p = p + Math.Sqrt( (xx-nnx)*(xx-nnx) + (yx-nny)*(yx-nny) + (zx-nnz)*(zx-nnz));
 				}
 
-				//compute the number of curve points, not more than screen pixels 
-				I = (int)(p/4) + 1;
+				//compute the number of curve points, not more than screen pixels;
+				//at least two, so that the samples run from Tmin to Tmax
+				I = Math.Max(2, (int)(p/4) + 1);
 				//Re compute the MIN and MAX values
 				for (i = 0; i<I;i++)
 				{
 					//compute the t parameter
-					double t = (m_Tmax - m_Tmin)/I*i + m_Tmin;
+					double t = (m_Tmax - m_Tmin)/(I-1)*i + m_Tmin;
 					x = m_XCurve.Evaluate(t,0);
 					y = m_YCurve.Evaluate(t,0);
 					z = m_ZCurve.Evaluate(t,0);
@@ -1567,7 +1575,7 @@ namespace RenreRix
 				for (i = 0; i<I;i++)
 				{
 					//compute the t parameter
-					double t = (m_Tmax - m_Tmin)/I*i + m_Tmin;
+					double t = (m_Tmax - m_Tmin)/(I-1)*i + m_Tmin;
 					x = m_XCurve.Evaluate(t,0);
 					y = m_YCurve.Evaluate(t,0);
 					z = m_ZCurve.Evaluate(t,0);
@@ -1621,7 +1629,7 @@ namespace RenreRix
 				for (i = 0; i < I ; i++)
 				{
 					if (!visible[i])continue;
-					double t = (m_Tmax - m_Tmin)/I*i + m_Tmin;
+					double t = (m_Tmax - m_Tmin)/(I-1)*i + m_Tmin;
 					x = m_XCurve.Evaluate(t,0);
 					y = m_YCurve.Evaluate(t,0);
 					z = m_ZCurve.Evaluate(t,0);

@@ -138,9 +138,9 @@ namespace RenreRix
                     (m_StartPoint.Y-m_EndPoint.Y)*(m_StartPoint.Y-m_EndPoint.Y)+
                     (m_StartPoint.Z-m_EndPoint.Z)*(m_StartPoint.Z-m_EndPoint.Z));
             int A = (int)(st/m_step);
-            // Fewer than two points would make A-1 zero below. The line is then left with no
-            // segments and m_points null.
-            if(A<2) return;
+            // Fewer than two points would make A-1 zero below, so a line shorter than two steps
+            // keeps its two ends and is one segment.
+            if(A<2) A = 2;
             m_points = new My3DPoint[A];
             double pX,pY,pZ;
             double d;

@@ -175,7 +175,8 @@ namespace RenreRix
                     ptrList[i] = m_points[i].RealPoint;
                 }
             if (m_ligthModel == LigthModel.Simple)
-                g.FillPolygon(new SolidBrush(GetColor(0) ), ptrList);
+                using (SolidBrush brush = new SolidBrush(GetColor(0)))
+                    g.FillPolygon(brush, ptrList);
             else
             {
                 if (m_colors == null)

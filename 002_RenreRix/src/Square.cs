@@ -33,7 +33,7 @@ namespace RenreRix
         }
         public void SetPoint(int i, int j ,My3DPoint point)
         {
-            m_points[j*m_DimX+i] = point;
+            m_points[i*m_DimY+ j] = point;
         }
         public void SetPoint(int i, int j, double X, double Y, double Z)
         {
