@@ -316,13 +316,11 @@ namespace RenreRix
 				{
 					// Only cells with four visible corners have triangles, and the first of
 					// them holds corner (i+1,j) second; other cells take no slot.
-					MyTriangle Next = (MyTriangle)m_triangles.GetMy3DObject(nSqr+1);
-					if ((object)Next==null || !object.ReferenceEquals(Next.GetPoint(1), m_square.GetPoint(i+1,j)))
+					MyTriangle Tr1 = (MyTriangle)m_triangles.GetMy3DObject(nSqr+1);
+					if ((object)Tr1==null || !object.ReferenceEquals(Tr1.GetPoint(1), m_square.GetPoint(i+1,j)))
 						continue;
 					nSqr++;
-					MyTriangle Tr1 = (MyTriangle)m_triangles.GetMy3DObject(nSqr);
-					if ((object)Tr1!=null)
-						m_square.SetColors(i,j,ref Tr1, 0);
+					m_square.SetColors(i,j,ref Tr1, 0);
 					nSqr++;
 					MyTriangle Tr2 = (MyTriangle)m_triangles.GetMy3DObject(nSqr);
 					if ((object)Tr2!=null)
