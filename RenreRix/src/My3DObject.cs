@@ -81,15 +81,14 @@ namespace RenreRix
         // 在XZ平面内绕CenterPoint旋转point
         protected My3DPoint RotateXZPoint(double angle, My3DPoint point)
         {
-            // cosZ holds the sine and sinZ the cosine. Angle is in radians; the point turns about
-            // the centre with Y unchanged.
-            double cosZ = Math.Sin(angle);
-            double sinZ = Math.Cos(angle);
+            // Angle is in radians; the point turns about the centre with Y unchanged.
+            double sinZ = Math.Sin(angle);
+            double cosZ = Math.Cos(angle);
             // Offsets are taken from the centre, rotated, then added back. With angle π/2, an
             // offset of (1,0,0) becomes (0,0,1).
-            double x = sinZ * (point.X - m_CenterPoint.X) - cosZ * (point.Z - m_CenterPoint.Z) + m_CenterPoint.X;
+            double x = cosZ * (point.X - m_CenterPoint.X) - sinZ * (point.Z - m_CenterPoint.Z) + m_CenterPoint.X;
             double y = point.Y;
-            double z = cosZ * (point.X - m_CenterPoint.X) + sinZ * (point.Z - m_CenterPoint.Z) + m_CenterPoint.Z;
+            double z = sinZ * (point.X - m_CenterPoint.X) + cosZ * (point.Z - m_CenterPoint.Z) + m_CenterPoint.Z;
 
             return new My3DPoint(x, y, z);
         }
@@ -97,14 +96,14 @@ namespace RenreRix
         // 在YZ平面内绕CenterPoint旋转point
         protected My3DPoint RotateYZPoint(double angle, My3DPoint point)
         {
-            // cosY holds the sine and sinY the cosine. Angle is in radians.
-            double cosY = Math.Sin(angle);
-            double sinY = Math.Cos(angle);
+            // Angle is in radians.
+            double sinY = Math.Sin(angle);
+            double cosY = Math.Cos(angle);
 
             // X is unchanged; only Y and Z turn about the centre.
             double x = point.X;
-            double y = sinY * (point.Y - m_CenterPoint.Y) - cosY * (point.Z - m_CenterPoint.Z) + m_CenterPoint.Y;
-            double z = cosY * (point.Y - m_CenterPoint.Y) + sinY * (point.Z - m_CenterPoint.Z) + m_CenterPoint.Z;
+            double y = cosY * (point.Y - m_CenterPoint.Y) - sinY * (point.Z - m_CenterPoint.Z) + m_CenterPoint.Y;
+            double z = sinY * (point.Y - m_CenterPoint.Y) + cosY * (point.Z - m_CenterPoint.Z) + m_CenterPoint.Z;
             return new My3DPoint(x, y, z);
         }
 
