@@ -38,8 +38,8 @@ namespace RenreRix
 		// Array containes all objects
 		private System.Collections.ArrayList m_list = new System.Collections.ArrayList();
 
-		//Sign for checking the script 
-		private int m_Sign = 2;
+		//Decimal places shown in the scripts
+		private int m_Decimals = 2;
 
 		private System.Drawing.Color m_colorAxis = System.Drawing.Color.Black;
 		private System.Drawing.Color m_color = System.Drawing.Color.Gray;
@@ -58,19 +58,19 @@ namespace RenreRix
 		/// </summary>
 		private string GetDoubleFormat (double Val)
 		{
-			// designator becomes 10^m_Sign. With m_Sign 2, 3.14159 becomes 314 and then "3.14".
-			// The cast to long truncates toward zero, so -2.567 gives "-2.56".
+			// designator becomes 10^m_Decimals. With m_Decimals 2, 3.14159 becomes 314 and then
+			// "3.14". The cast to long truncates toward zero, so -2.567 gives "-2.56".
 			long designator = 1;
-			if (m_Sign == 0)
+			if (m_Decimals == 0)
 			{	
-				// Only when m_Sign is 0, a fraction above one half adds 0.5 before truncation: 2.7
-				// gives "3", but 2.5 gives "2". A negative value has a negative fraction and is
+				// Only when m_Decimals is 0, a fraction above one half adds 0.5 before truncation:
+				// 2.7 gives "3", but 2.5 gives "2". A negative value has a negative fraction and is
 				// never adjusted.
 				if ( (Val - (long)Val) > 0.5)
 					Val += 0.5;
 			}	
 
-			for (int i =0; i< m_Sign; i++ )
+			for (int i =0; i< m_Decimals; i++ )
 				designator *= 10;
 			
 			return (((double)( (long)(Val*designator) ) )/designator).ToString();
