@@ -521,7 +521,7 @@ namespace RenreRix
 		public void PrepareSquare()
 		{
 			ComputeColors();
-			QuickSort();
+			BubbleSort();
 		}
 
 		//Transformation of Chart Objects
@@ -569,7 +569,7 @@ namespace RenreRix
 
 		//Function that sorts the List with triangles to obtain the right rendering
 		//Z order
-		public void QuickSort()
+		public void BubbleSort()
 		{
 			int i;
 			bool sorted = false;
@@ -611,7 +611,7 @@ namespace RenreRix
 
 		//Function that sorts objects for the right perspective rendering
 		//Used directly
-		private void QSort(int StartIndex, int EndIndex)
+		private void BubbleSort(int StartIndex, int EndIndex)
 		{
 			int i;
 			bool sorted = false;
@@ -729,8 +729,8 @@ namespace RenreRix
 					m_square.CreateSquare(I,J);
 					m_square.CenterPoint = CenterPoint;			
 					//Compute the real coords
-					double MINX = double.MaxValue;
-					double MAXX = double.MinValue;
+					double MINZ = double.MaxValue;
+					double MAXZ = double.MinValue;
 					
 					int i,j;
 					double x,y,z;
@@ -822,17 +822,17 @@ namespace RenreRix
 									continue;
 								}
 							}
-							if (z<MINX) MINX = z;
-							if (z>MAXX) MAXX = z;
+							if (z<MINZ) MINZ = z;
+							if (z>MAXZ) MAXZ = z;
 						}
 					}
 
 					// A flat surface, or a range where nothing was recorded, is widened by one on
-					// each side. This keeps the (MAXX - MINX) divisor in rz from being zero.
-					if (MAXX <= MINX)
+					// each side. This keeps the (MAXZ - MINZ) divisor in rz from being zero.
+					if (MAXZ <= MINZ)
 					{
-						MAXX ++;
-						MINX --;
+						MAXZ ++;
+						MINZ --;
 					}
 
 					//grid conf
@@ -848,16 +848,16 @@ namespace RenreRix
 						m_grid.Perspective = m_bPerspective;
 						// In this mode the grid labels use the user's X and Y range and the
 						// computed Z range.
-						m_grid.MaxPoint =new My3DPoint(m_B,m_D,MAXX);
-						m_grid.MinPoint = new My3DPoint(m_A,m_C,MINX);
+						m_grid.MaxPoint =new My3DPoint(m_B,m_D,MAXZ);
+						m_grid.MinPoint = new My3DPoint(m_A,m_C,MINZ);
 						m_grid.CreateGrid(_x1,_x2,_z1,_z2);
 						m_grid.SetupScripts(ref g);
 					}
 
 					// The light sits beyond the far corner of the plot square and in front of the
 					// back plane at -m_Z.
-					My3DPoint LigthPoint = new My3DPoint(width + 60,height + 60, -m_Z-100);
-					m_square.LigthPoint = LigthPoint;//set up ligth source
+					My3DPoint LightPoint = new My3DPoint(width + 60,height + 60, -m_Z-100);
+					m_square.LightPoint = LightPoint;//set up ligth source
 
 					//Up Coordinates of every point
 					for (i = 0; i < I ; i++)
@@ -879,9 +879,9 @@ namespace RenreRix
 								y = (m_D - m_C)/(J-1)*j + m_C;
 								z = m_Direct.Evaluate(x,y);
 								double ry = (m_Height - 2*m_sy)/(m_D - m_C)*(y - m_C) + m_sy;
-								// Z is mapped from [MINX, MAXX] onto [-m_Z, m_Z], so the lowest
+								// Z is mapped from [MINZ, MAXZ] onto [-m_Z, m_Z], so the lowest
 								// value lies on the back plane of the axis cube.
-								double rz = 2*m_Z/(MAXX - MINX)*(z - MINX) - m_Z;
+								double rz = 2*m_Z/(MAXZ - MINZ)*(z - MINZ) - m_Z;
 								//return the objects to the original position
 								double _ry = ry - CenterPoint.Y + CenterPoint.X;
 								double _rx = rx - CenterPoint.X + CenterPoint.Y;
@@ -923,8 +923,8 @@ namespace RenreRix
 							Tr2.LigthModel = m_square.LigthModel;
 
 							//set Up the light source point
-							Tr1.LightPoint = LigthPoint;
-							Tr2.LightPoint = LigthPoint;
+							Tr1.LightPoint = LightPoint;
+							Tr2.LightPoint = LightPoint;
 
 							//set up the center point so the object sould be 
 							//translated to the right position
@@ -1228,8 +1228,8 @@ namespace RenreRix
 					m_grid.SetupScripts(ref g);
 				}
 
-				My3DPoint LigthPoint = new My3DPoint(width + 60,height + 60, -m_Z-100);
-				m_square.LigthPoint = LigthPoint;//set up ligth source
+				My3DPoint LightPoint = new My3DPoint(width + 60,height + 60, -m_Z-100);
+				m_square.LightPoint = LightPoint;//set up ligth source
 
 				//Up Coordinates of every point
 				for (i = 0; i < I ; i++)
@@ -1288,8 +1288,8 @@ namespace RenreRix
 						Tr2.LigthModel = m_square.LigthModel;
 
 						//set Up the light source point
-						Tr1.LightPoint = LigthPoint;
-						Tr2.LightPoint = LigthPoint;
+						Tr1.LightPoint = LightPoint;
+						Tr2.LightPoint = LightPoint;
 
 						//set up the center point so the object sould be 
 						//translated to the right position
@@ -1615,7 +1615,7 @@ namespace RenreRix
 					m_grid.SetupScripts(ref g);
 				}
 
-				My3DPoint LigthPoint = new My3DPoint(width + 60,height + 60, -m_Z-100);
+				My3DPoint LightPoint = new My3DPoint(width + 60,height + 60, -m_Z-100);
 
 				//we reset up the curve object
 				m_curve.Clear();

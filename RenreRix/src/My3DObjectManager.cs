@@ -28,7 +28,7 @@ namespace RenreRix
                 }
             }
         }
-        public My3DPoint LigthPoint
+        public My3DPoint LightPoint
         {
             get { return m_LightPoint; }
             set
