@@ -60,8 +60,8 @@ namespace MelveNor
 			this.Controls.Add(this.pictureBox1);
 			this.Name = "MathSolver";
 			this.Size = new System.Drawing.Size(80, 64);
-			this.Load += new System.EventHandler(this.Solver_Load);
-			this.Paint += new System.Windows.Forms.PaintEventHandler(this.Solver_Paint);
+			this.Load += new System.EventHandler(this.MathChart2D_Load);
+			this.Paint += new System.Windows.Forms.PaintEventHandler(this.MathChart2D_Paint);
 			this.ResumeLayout(false);
 
 		}
@@ -284,7 +284,7 @@ namespace MelveNor
 			/// gives Sum(1, Mul(2,3)) = 7 and "8/2/2" gives 2. EndPos returns the index just after
 			/// the part consumed, which is after the ')' for a bracketed call.
 			/// </summary>
-			private Term_Base Recource(string Expression,int nStartPos, out int EndPos)
+			private Term_Base ParseTerm(string Expression,int nStartPos, out int EndPos)
 			{
 				// An empty expression yields no tree.
 				if(Expression.Length<1)
@@ -294,7 +294,7 @@ namespace MelveNor
 				int current = nStartPos;
 				char ch; // pointer to character inside the string 
 				double value=0; // current term
-				int i=-1;		// Тип операции - вычесть сложить и т.д
+				int oldSign=-1;		// Тип операции - вычесть сложить и т.д
 				int end = 0;
 				Term_Base term=null;		// Первый член 
 				Term_Base term2=null;		// Второй член
@@ -321,9 +321,9 @@ namespace MelveNor
 
 							}
 							current = end;
-							// Operator code i: 0 means add, 2 divide, 3 multiply. A number read as
-							// the first term is not combined with anything.
-							if(i==2)
+							// Operator code oldSign: 0 means add, 2 divide, 3 multiply. A number read
+							// as the first term is not combined with anything.
+							if(oldSign==2)
 							{
 								// если был вызван из деления - делим
 								term2 = new ValueTerm(value); 
@@ -332,7 +332,7 @@ namespace MelveNor
 								m_Assimptote=true;
 
 							}
-							else if(i==3)
+							else if(oldSign==3)
 							{
 								term2 = new ValueTerm(value);
 								right = new BinaryTerm(term, term2, new BinaryAction(Mul));
@@ -383,7 +383,7 @@ namespace MelveNor
 							{
 								// "-(" parses the bracket from just after it and negates the whole
 								// result.
-								term = Recource(Expression, current+2, out end);
+								term = ParseTerm(Expression, current+2, out end);
 								if(term!=null)
 								{
 									term.InvertSign();
@@ -419,7 +419,7 @@ namespace MelveNor
 								term = new ValueTerm();
 								right = term;
 							}
-							if(i==2)
+							if(oldSign==2)
 							{
 								term2 = new ValueTerm();
 								right = new BinaryTerm(term, term2, new BinaryAction(Div));
@@ -428,7 +428,7 @@ namespace MelveNor
 								//если был вызван из деления - делим
 
 							}
-							else if(i==3) // умножить
+							else if(oldSign==3) // умножить
 							{
 								term2 = new ValueTerm();
 								right = new BinaryTerm(term, term2, new BinaryAction(Mul));
@@ -449,7 +449,7 @@ namespace MelveNor
 							{
 								// The function argument is parsed recursively up to its matching
 								// ')', and end then points just after it.
-								Term_Base term3 = Recource(Expression, end+1,out end);
+								Term_Base term3 = ParseTerm(Expression, end+1,out end);
 								if(term3 != null)
 								{
 									if(term==null)
@@ -464,7 +464,7 @@ namespace MelveNor
 										term2 = new UnaryTerm(term3, new UnaryAction(System.Math.Sin));
 										right = term2;
 									}
-									if(i==2)
+									if(oldSign==2)
 									{
 
 										right = new BinaryTerm(term, term2, new BinaryAction(Div));
@@ -472,7 +472,7 @@ namespace MelveNor
 						
 
 									}
-									else if(i==3)
+									else if(oldSign==3)
 									{
 										right = new BinaryTerm(term, term2, new BinaryAction(Mul));
 										term = right;
@@ -492,7 +492,7 @@ namespace MelveNor
 							}
 							if(Expression[end]=='(')
 							{
-								Term_Base term3 = Recource(Expression, end+1,out end);
+								Term_Base term3 = ParseTerm(Expression, end+1,out end);
 								if(term3 != null)
 								{
 									if(term==null)
@@ -507,7 +507,7 @@ namespace MelveNor
 										term2 = new UnaryTerm(term3, new UnaryAction(System.Math.Cos));
 										right = term2;
 									}
-									if(i==2)
+									if(oldSign==2)
 									{
 
 										right = new BinaryTerm(term, term2, new BinaryAction(Div));
@@ -515,7 +515,7 @@ namespace MelveNor
 						
 
 									}
-									else if(i==3)
+									else if(oldSign==3)
 									{
 										right = new BinaryTerm(term, term2, new BinaryAction(Mul));
 										term = right;
@@ -536,7 +536,7 @@ namespace MelveNor
 							m_Assimptote = true;
 							if(Expression[end]=='(')
 							{
-								Term_Base term3 = Recource(Expression, end+1,out end);
+								Term_Base term3 = ParseTerm(Expression, end+1,out end);
 								if(term3 != null)
 								{
 									if(term==null)
@@ -551,7 +551,7 @@ namespace MelveNor
 										term2 = new UnaryTerm(term3, new UnaryAction(System.Math.Tan));
 										right = term2;
 									}
-									if(i==2)
+									if(oldSign==2)
 									{
 
 										right = new BinaryTerm(term, term2, new BinaryAction(Div));
@@ -559,7 +559,7 @@ namespace MelveNor
 						
 
 									}
-									else if(i==3)
+									else if(oldSign==3)
 									{
 										right = new BinaryTerm(term, term2, new BinaryAction(Mul));
 										term = right;
@@ -579,7 +579,7 @@ namespace MelveNor
 							}
 							if(Expression[end]=='(')
 							{
-								Term_Base term3 = Recource(Expression, end+1,out end);
+								Term_Base term3 = ParseTerm(Expression, end+1,out end);
 								if(term3 != null)
 								{
 									if(term==null)
@@ -594,7 +594,7 @@ namespace MelveNor
 										term2 = new UnaryTerm(term3, new UnaryAction(System.Math.Abs));
 										right = term2;
 									}
-									if(i==2)
+									if(oldSign==2)
 									{
 
 										right = new BinaryTerm(term, term2, new BinaryAction(Div));
@@ -602,7 +602,7 @@ namespace MelveNor
 						
 
 									}
-									else if(i==3)
+									else if(oldSign==3)
 									{
 										right = new BinaryTerm(term, term2, new BinaryAction(Mul));
 										term = right;
@@ -622,7 +622,7 @@ namespace MelveNor
 							}
 							if(Expression[end]=='(')
 							{
-								Term_Base term3 = Recource(Expression, end+1,out end);
+								Term_Base term3 = ParseTerm(Expression, end+1,out end);
 								if(term3 != null)
 								{
 									if(term==null)
@@ -637,7 +637,7 @@ namespace MelveNor
 										term2 = new UnaryTerm(term3, new UnaryAction(System.Math.Sinh));
 										right = term2;
 									}
-									if(i==2)
+									if(oldSign==2)
 									{
 
 										right = new BinaryTerm(term, term2, new BinaryAction(Div));
@@ -645,7 +645,7 @@ namespace MelveNor
 						
 
 									}
-									else if(i==3)
+									else if(oldSign==3)
 									{
 										right = new BinaryTerm(term, term2, new BinaryAction(Mul));
 										term = right;
@@ -665,7 +665,7 @@ namespace MelveNor
 							}
 							if(Expression[end]=='(')
 							{
-								Term_Base term3 = Recource(Expression, end+1,out end);
+								Term_Base term3 = ParseTerm(Expression, end+1,out end);
 								if(term3 != null)
 								{
 									if(term==null)
@@ -680,7 +680,7 @@ namespace MelveNor
 										term2 = new UnaryTerm(term3, new UnaryAction(System.Math.Cosh));
 										right = term2;
 									}
-									if(i==2)
+									if(oldSign==2)
 									{
 
 										right = new BinaryTerm(term, term2, new BinaryAction(Div));
@@ -688,7 +688,7 @@ namespace MelveNor
 						
 
 									}
-									else if(i==3)
+									else if(oldSign==3)
 									{
 										right = new BinaryTerm(term, term2, new BinaryAction(Mul));
 										term = right;
@@ -709,7 +709,7 @@ namespace MelveNor
 							m_Assimptote = true;
 							if(Expression[end]=='(')
 							{
-								Term_Base term3 = Recource(Expression, end+1,out end);
+								Term_Base term3 = ParseTerm(Expression, end+1,out end);
 								if(term3 != null)
 								{
 									if(term==null)
@@ -724,7 +724,7 @@ namespace MelveNor
 										term2 = new UnaryTerm(term3, new UnaryAction(System.Math.Sqrt));
 										right = term2;
 									}
-									if(i==2)
+									if(oldSign==2)
 									{
 
 										right = new BinaryTerm(term, term2, new BinaryAction(Div));
@@ -732,7 +732,7 @@ namespace MelveNor
 						
 
 									}
-									else if(i==3)
+									else if(oldSign==3)
 									{
 										right = new BinaryTerm(term, term2, new BinaryAction(Mul));
 										term = right;
@@ -752,7 +752,7 @@ namespace MelveNor
 							}
 							if(Expression[end]=='(')
 							{
-								Term_Base term3 = Recource(Expression, end+1,out end);
+								Term_Base term3 = ParseTerm(Expression, end+1,out end);
 								if(term3 != null)
 								{
 									if(term==null)
@@ -767,7 +767,7 @@ namespace MelveNor
 										term2 = new UnaryTerm(term3, new UnaryAction(System.Math.Tanh));
 										right = term2;
 									}
-									if(i==2)
+									if(oldSign==2)
 									{
 
 										right = new BinaryTerm(term, term2, new BinaryAction(Div));
@@ -775,7 +775,7 @@ namespace MelveNor
 						
 
 									}
-									else if(i==3)
+									else if(oldSign==3)
 									{
 										right = new BinaryTerm(term, term2, new BinaryAction(Mul));
 										term = right;
@@ -796,7 +796,7 @@ namespace MelveNor
 							m_Assimptote = true;
 							if(Expression[end]=='(')
 							{
-								Term_Base term3 = Recource(Expression, end+1,out end);
+								Term_Base term3 = ParseTerm(Expression, end+1,out end);
 								if(term3 != null)
 								{
 									if(term==null)
@@ -811,7 +811,7 @@ namespace MelveNor
 										term2 = new UnaryTerm(term3, new UnaryAction(System.Math.Acos));
 										right = term2;
 									}
-									if(i==2)
+									if(oldSign==2)
 									{
 
 										right = new BinaryTerm(term, term2, new BinaryAction(Div));
@@ -819,7 +819,7 @@ namespace MelveNor
 						
 
 									}
-									else if(i==3)
+									else if(oldSign==3)
 									{
 										right = new BinaryTerm(term, term2, new BinaryAction(Mul));
 										term = right;
@@ -840,7 +840,7 @@ namespace MelveNor
 							m_Assimptote = true;
 							if(Expression[end]=='(')
 							{
-								Term_Base term3 = Recource(Expression, end+1,out end);
+								Term_Base term3 = ParseTerm(Expression, end+1,out end);
 								if(term3 != null)
 								{
 									if(term==null)
@@ -855,7 +855,7 @@ namespace MelveNor
 										term2 = new UnaryTerm(term3, new UnaryAction(System.Math.Asin));
 										right = term2;
 									}
-									if(i==2)
+									if(oldSign==2)
 									{
 
 										right = new BinaryTerm(term, term2, new BinaryAction(Div));
@@ -863,7 +863,7 @@ namespace MelveNor
 						
 
 									}
-									else if(i==3)
+									else if(oldSign==3)
 									{
 										right = new BinaryTerm(term, term2, new BinaryAction(Mul));
 										term = right;
@@ -884,7 +884,7 @@ namespace MelveNor
 							m_Assimptote = true;
 							if(Expression[end]=='(')
 							{
-								Term_Base term3 = Recource(Expression, end+1,out end);
+								Term_Base term3 = ParseTerm(Expression, end+1,out end);
 								if(term3 != null)
 								{
 									if(term==null)
@@ -899,7 +899,7 @@ namespace MelveNor
 										term2 = new UnaryTerm(term3, new UnaryAction(System.Math.Atan));
 										right = term2;
 									}
-									if(i==2)
+									if(oldSign==2)
 									{
 
 										right = new BinaryTerm(term, term2, new BinaryAction(Div));
@@ -907,7 +907,7 @@ namespace MelveNor
 						
 
 									}
-									else if(i==3)
+									else if(oldSign==3)
 									{
 										right = new BinaryTerm(term, term2, new BinaryAction(Mul));
 										term = right;
@@ -928,7 +928,7 @@ namespace MelveNor
 							m_Assimptote = true;
 							if(Expression[end]=='(')
 							{
-								Term_Base term3 = Recource(Expression, end+1,out end);
+								Term_Base term3 = ParseTerm(Expression, end+1,out end);
 								if(term3 != null)
 								{
 									if(term==null)
@@ -943,7 +943,7 @@ namespace MelveNor
 										term2 = new UnaryTerm(term3, new UnaryAction(System.Math.Log));
 										right = term2;
 									}
-									if(i==2)
+									if(oldSign==2)
 									{
 
 										right = new BinaryTerm(term, term2, new BinaryAction(Div));
@@ -951,7 +951,7 @@ namespace MelveNor
 						
 
 									}
-									else if(i==3)
+									else if(oldSign==3)
 									{
 										right = new BinaryTerm(term, term2, new BinaryAction(Mul));
 										term = right;
@@ -972,7 +972,7 @@ namespace MelveNor
 							m_Assimptote = true;
 							if(Expression[end]=='(')
 							{
-								Term_Base term3 = Recource(Expression, end+1,out end);
+								Term_Base term3 = ParseTerm(Expression, end+1,out end);
 								if(term3 != null)
 								{
 									if(term==null)
@@ -987,7 +987,7 @@ namespace MelveNor
 										term2 = new UnaryTerm(term3, new UnaryAction(System.Math.Log10));
 										right = term2;
 									}
-									if(i==2)
+									if(oldSign==2)
 									{
 
 										right = new BinaryTerm(term, term2, new BinaryAction(Div));
@@ -995,7 +995,7 @@ namespace MelveNor
 						
 
 									}
-									else if(i==3)
+									else if(oldSign==3)
 									{
 										right = new BinaryTerm(term, term2, new BinaryAction(Mul));
 										term = right;
@@ -1015,7 +1015,7 @@ namespace MelveNor
 							}
 							if(Expression[end]=='(')
 							{
-								Term_Base term3 = Recource(Expression, end+1,out end);
+								Term_Base term3 = ParseTerm(Expression, end+1,out end);
 								if(term3 != null)
 								{
 									if(term==null)
@@ -1030,7 +1030,7 @@ namespace MelveNor
 										term2 = new UnaryTerm(term3, new UnaryAction(System.Math.Exp));
 										right = term2;
 									}
-									if(i==2)
+									if(oldSign==2)
 									{
 
 										right = new BinaryTerm(term, term2, new BinaryAction(Div));
@@ -1038,7 +1038,7 @@ namespace MelveNor
 						
 
 									}
-									else if(i==3)
+									else if(oldSign==3)
 									{
 										right = new BinaryTerm(term, term2, new BinaryAction(Mul));
 										term = right;
@@ -1064,10 +1064,10 @@ namespace MelveNor
 					{
 						if(ch=='+')
 						{
-							i = 0;
+							oldSign = 0;
 							// Example: for "2*x+1", 2 and x are first combined into Mul(2,x), then
 							// "1" is parsed here and the result is Sum(Mul(2,x),1).
-							term2 = Recource(Expression, current+1, out end);
+							term2 = ParseTerm(Expression, current+1, out end);
 							if(term2!=null)
 							{
 								current = end;
@@ -1084,11 +1084,11 @@ namespace MelveNor
 						}
 						else if(ch=='-')
 						{
-							i = 0;
+							oldSign = 0;
 							// Parses from the '-' itself, so the next call reads it as a negated
 							// operand. "x-3" becomes Sum(x, -3), and subtraction is always an
 							// addition of a negated term.
-							term2 = Recource(Expression, current, out end);
+							term2 = ParseTerm(Expression, current, out end);
 							if(term2!=null)
 							{
 								current = end;
@@ -1106,12 +1106,12 @@ namespace MelveNor
 						{
 							// Only records the operator; the combination happens when the next
 							// operand is read.
-							i = 2;  // будем делить
+							oldSign = 2;  // будем делить
 							current++;
 						}
 						else if(ch=='*')
 						{
-							i = 3; // будем умножат
+							oldSign = 3; // будем умножат
 							current++;
 						}
 					}
@@ -1123,28 +1123,28 @@ namespace MelveNor
 						{
 							// A bracket at the start becomes the first term; later brackets become
 							// the second operand for the pending operator.
-							term = Recource(Expression,current+1, out end);
+							term = ParseTerm(Expression,current+1, out end);
 							right = term;
 							// a bracket that cannot be parsed fails the whole expression
 							if(term==null) break;
 						}
 						else
 						{
-							term2 = Recource(Expression, current+1, out end);
+							term2 = ParseTerm(Expression, current+1, out end);
 							if(term2==null) { right = null; break; }
 						}
 						current = end;
 						if(term2!=null)
 						{
 
-							if(i==0) right = new BinaryTerm(term, term2, new BinaryAction(Sum));
-							else if (i==1) right = new BinaryTerm(term, term2, new BinaryAction(Dif));
-							else if (i==2)
+							if(oldSign==0) right = new BinaryTerm(term, term2, new BinaryAction(Sum));
+							else if (oldSign==1) right = new BinaryTerm(term, term2, new BinaryAction(Dif));
+							else if (oldSign==2)
 							{
 								right = new BinaryTerm(term, term2, new BinaryAction(Div));
 								m_Assimptote = true;
 							}
-							else if(i==3) right = new BinaryTerm(term, term2, new BinaryAction(Mul));
+							else if(oldSign==3) right = new BinaryTerm(term, term2, new BinaryAction(Mul));
 							term = right;
 						}
 						else
@@ -1165,7 +1165,7 @@ namespace MelveNor
 			}
 			/// <summary>
 			/// Quick syntax check run before parsing; an expression that passes it can still fail
-			/// in Recource.
+			/// in ParseTerm.
 			/// </summary>
 			private bool IsCorrect()
 			{
@@ -1239,13 +1239,13 @@ namespace MelveNor
 				string[] parse = m_Expression.Split(delim);
 				string Expr ="";
 				for(int i=0; i<parse.Length;i++) Expr+=parse[i];
-				// Cleared before parsing because Recource only ever sets the flag, on division and
+				// Cleared before parsing because ParseTerm only ever sets the flag, on division and
 				// on TAN, SQRT, ACOS, ASIN, ATAN, LOG and LOG10.
 				m_Assimptote = false;
 				// ExtractNumber and ExtractFunction read m_InternalExp by index, so it must hold
-				// exactly the string passed to Recource, with spaces removed and upper-cased.
+				// exactly the string passed to ParseTerm, with spaces removed and upper-cased.
 				m_InternalExp= Expr.ToUpperInvariant();
-				m_term = Recource(m_InternalExp,0,out pos);
+				m_term = ParseTerm(m_InternalExp,0,out pos);
 				m_bCompiled = (m_term!=null);
 
 				return m_bCompiled;
@@ -1671,7 +1671,7 @@ namespace MelveNor
 
 
 
-		private void Solver_Load(object sender, System.EventArgs e)
+		private void MathChart2D_Load(object sender, System.EventArgs e)
 		{
 			// Docking fills the control, which resizes the picture box and so runs the size
 			// handler that creates the bitmap.
@@ -1714,7 +1714,7 @@ namespace MelveNor
 		}
 
 		
-		private void Solver_Paint(object sender, System.Windows.Forms.PaintEventArgs e)
+		private void MathChart2D_Paint(object sender, System.Windows.Forms.PaintEventArgs e)
 		{
 			Render();
 		}

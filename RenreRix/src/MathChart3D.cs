@@ -1038,7 +1038,7 @@ namespace RenreRix
 			/// <param name="nStartPos"></param>
 			/// <param name="EndPos"></param>
 			/// <returns></returns>
-			private Term_Base Recource(string Expression, int nStartPos, out int EndPos)
+			private Term_Base ParseTerm(string Expression, int nStartPos, out int EndPos)
 			{
 				// Positions refer to the space-stripped, uppercased text. ExtractNumber and
 				// ExtractFunction read m_InternalExp rather than the Expression argument, so this
@@ -1137,7 +1137,7 @@ namespace RenreRix
 						{
 							// For "-(", the bracketed part is parsed from just after the '(' and
 							// its result is negated. npos then points past the matching ')'.
-							oldterm = Recource(Expression, i+2, out npos);
+							oldterm = ParseTerm(Expression, i+2, out npos);
 							if(oldterm != null)
 							{
 								oldterm.InvertSign();
@@ -1224,7 +1224,7 @@ namespace RenreRix
 								}
 								if(Expression[npos] == '(')
 								{
-									Term_Base tt = Recource(Expression, npos+1, out npos);
+									Term_Base tt = ParseTerm(Expression, npos+1, out npos);
 									if(tt != null)
 									{
 										if(oldterm == null)
@@ -1274,7 +1274,7 @@ namespace RenreRix
 
 								if(Expression[npos] == '(')
 								{
-									Term_Base tt = Recource(Expression, npos+1, out npos);
+									Term_Base tt = ParseTerm(Expression, npos+1, out npos);
 									if(tt != null)
 									{
 										if(oldterm == null)
@@ -1326,7 +1326,7 @@ namespace RenreRix
 
 								if(Expression[npos] == '(')
 								{
-									Term_Base tt = Recource(Expression, npos+1, out npos);
+									Term_Base tt = ParseTerm(Expression, npos+1, out npos);
 									if(tt != null)
 									{
 										if(oldterm == null)
@@ -1377,7 +1377,7 @@ namespace RenreRix
 
 								if(Expression[npos] == '(')
 								{
-									Term_Base tt = Recource(Expression, npos+1, out npos);
+									Term_Base tt = ParseTerm(Expression, npos+1, out npos);
 									if(tt != null)
 									{
 										if(oldterm == null)
@@ -1426,7 +1426,7 @@ namespace RenreRix
 								}
 								if(Expression[npos] == '(')
 								{
-									Term_Base tt = Recource(Expression, npos+1, out npos);
+									Term_Base tt = ParseTerm(Expression, npos+1, out npos);
 									if(tt != null)
 									{
 
@@ -1477,7 +1477,7 @@ namespace RenreRix
 
 								if(Expression[npos] == '(')
 								{
-									Term_Base tt = Recource(Expression, npos+1, out npos);
+									Term_Base tt = ParseTerm(Expression, npos+1, out npos);
 									if(tt != null)
 									{
 										if(oldterm == null)
@@ -1529,7 +1529,7 @@ namespace RenreRix
 
 								if(Expression[npos] == '(')
 								{
-									Term_Base tt = Recource(Expression, npos+1, out npos);
+									Term_Base tt = ParseTerm(Expression, npos+1, out npos);
 									if(tt != null)
 									{
 										if(oldterm == null)
@@ -1579,7 +1579,7 @@ namespace RenreRix
 
 								if(Expression[npos] == '(')
 								{
-									Term_Base tt = Recource(Expression, npos+1, out npos);
+									Term_Base tt = ParseTerm(Expression, npos+1, out npos);
 									if(tt != null)
 									{
 										if(oldterm == null)
@@ -1632,7 +1632,7 @@ namespace RenreRix
 
 								if(Expression[npos] == '(')
 								{
-									Term_Base tt = Recource(Expression, npos+1, out npos);
+									Term_Base tt = ParseTerm(Expression, npos+1, out npos);
 									if(tt != null)
 									{
 										if(oldterm == null)
@@ -1684,7 +1684,7 @@ namespace RenreRix
 
 								if(Expression[npos] == '(')
 								{
-									Term_Base tt = Recource(Expression, npos+1, out npos);
+									Term_Base tt = ParseTerm(Expression, npos+1, out npos);
 									if(tt != null)
 									{
 										if(oldterm == null)
@@ -1735,7 +1735,7 @@ namespace RenreRix
 
 								if(Expression[npos] == '(')
 								{
-									Term_Base tt = Recource(Expression, npos+1, out npos);
+									Term_Base tt = ParseTerm(Expression, npos+1, out npos);
 									if(tt != null)
 									{
 										if(oldterm == null)
@@ -1787,7 +1787,7 @@ namespace RenreRix
 
 								if(Expression[npos] == '(')
 								{
-									Term_Base tt = Recource(Expression, npos+1, out npos);
+									Term_Base tt = ParseTerm(Expression, npos+1, out npos);
 									if(tt != null)
 									{
 										if(oldterm == null)
@@ -1837,7 +1837,7 @@ namespace RenreRix
 								m_Assimptote = true;
 								if(Expression[npos] == '(')
 								{
-									Term_Base tt = Recource(Expression, npos+1, out npos);
+									Term_Base tt = ParseTerm(Expression, npos+1, out npos);
 									if(tt != null)
 									{
 										if(oldterm == null)
@@ -1887,7 +1887,7 @@ namespace RenreRix
 
 								if(Expression[npos] == '(')
 								{
-									Term_Base tt = Recource(Expression, npos+1, out npos);
+									Term_Base tt = ParseTerm(Expression, npos+1, out npos);
 									if(tt != null)
 									{
 										if(oldterm == null)
@@ -1958,7 +1958,7 @@ namespace RenreRix
 							// example, "2*X+3" is built as Sum(Mul(2, X), 3). The recursive call
 							// has already consumed any closing ')' of this level, so its end
 							// position is passed up unchanged.
-							term = Recource(Expression, i+1, out npos);
+							term = ParseTerm(Expression, i+1, out npos);
 							if(term != null)
 							{
 								i = npos;
@@ -1976,7 +1976,7 @@ namespace RenreRix
 							// The position of the '-' itself is passed, not the one after it. The
 							// right side is then parsed starting with a unary minus and joined
 							// with Sum, so "X-2*Y" is built as Sum(X, Mul(-2, Y)).
-							term = Recource(Expression, i, out npos);
+							term = ParseTerm(Expression, i, out npos);
 							if(term != null)
 							{
 								i = npos;
@@ -2006,7 +2006,7 @@ namespace RenreRix
 						// operand, it is joined using the last operator seen.
 						if(oldterm == null)
 						{
-							oldterm = Recource(Expression, i+1, out npos);
+							oldterm = ParseTerm(Expression, i+1, out npos);
 							terms = oldterm;
 							// a parenthesis that cannot be parsed fails the whole equation
 							if(oldterm == null)
@@ -2014,7 +2014,7 @@ namespace RenreRix
 						}
 						else
 						{
-							term = Recource(Expression, i+1, out npos);
+							term = ParseTerm(Expression, i+1, out npos);
 							if(term == null)
 							{
 								terms = null;
@@ -2194,7 +2194,7 @@ namespace RenreRix
 			public bool Compile()
 			{
 				// If the syntax check fails, the previously compiled tree and IsCompiled stay as
-				// they were. Only a parse that reaches Recource replaces them.
+				// they were. Only a parse that reaches ParseTerm replaces them.
 				if(!IsCorrect())
 					return false;
 
@@ -2215,7 +2215,7 @@ namespace RenreRix
 				// variables registered in Load.
 				m_InternalExp = sExp.ToUpperInvariant();
 
-				m_term = Recource(m_InternalExp, 0, out nEndPos);
+				m_term = ParseTerm(m_InternalExp, 0, out nEndPos);
 
 				m_bCompiled = m_term != null;
 				return m_bCompiled;
