@@ -1487,7 +1487,7 @@ namespace MelveNor
 				{
 					int StepX = m_chart.WorkWidth; 
 					// One sample every two pixels: a WorkWidth of 400 gives 200 points.
-					int nPtCount = (int)StepX/2;
+					int nPtCount = StepX/2;
 					double [] Xarray = new double[nPtCount];
 					double [] Yarray = new double[nPtCount];
 					for(int i=0;i<nPtCount;i++)
@@ -1512,7 +1512,7 @@ namespace MelveNor
 				// (t = A) seeds the minimum and maximum. NaN results compare false and so never
 				// change the box.
 				int nStep = 100;
-				double X,Y,x,y,xx,yy,r;
+				double X,x,y,xx,yy,r;
 				double maxx =  m_ParametricX.Evaluate(m_A);
 				double minx =  maxx;
 				double maxy = m_ParametricY.Evaluate(m_A);

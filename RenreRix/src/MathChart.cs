@@ -205,11 +205,10 @@ namespace RenreRix
 			get {return m_ZLevel;}
 			set 
 			{
-				int val =value;
 				// The value is clamped into 0..100 and never rejected.
-				if (val<0) m_ZLevel = 0;
-				else if (val >100) m_ZLevel = 100;
-				else m_ZLevel = val;
+				if (value<0) m_ZLevel = 0;
+				else if (value >100) m_ZLevel = 100;
+				else m_ZLevel = value;
 				
 			}
 		}
@@ -336,9 +335,9 @@ namespace RenreRix
 			if (!m_bGradient) g.Clear(m_colorBack);
 			else
 			{
-				double R = (double)m_colorBack.R;
-				double G = (double)m_colorBack.G;
-				double B = (double)m_colorBack.B;
+				double R = m_colorBack.R;
+				double G = m_colorBack.G;
+				double B = m_colorBack.B;
 
 				// The background colour is normalised to a direction and moved 40 units along it
 				// each way, giving a lighter top and a darker bottom. For white, F is about 441.7

@@ -450,7 +450,7 @@ namespace RenreRix
 			// The chart is rotated directly. m_Matrix only records the rotation so it can be
 			// replayed later. New rotations go on the left, which is the same order used by mouse
 			// dragging.
-			m_Matrix = m * m_Matrix;;
+			m_Matrix = m * m_Matrix;
 
 			m_chart.PrepareSquare();
 
@@ -2159,7 +2159,7 @@ namespace RenreRix
 			/// <param name="sVar">Variable name</param>
 			public void AddVariable(string sVar)
 			{
-				m_arVariables.Add(sVar);;
+				m_arVariables.Add(sVar);
 			}
 		
 			/// <summary>
@@ -2445,8 +2445,7 @@ namespace RenreRix
 
 				// XZ sits on the right because it was applied to the chart first, which matches
 				// the left-multiplication order of m_Matrix.
-				Matrix mReallRot = mYZRot * mXZRot;
-				m_Matrix = mReallRot * m_Matrix;
+				m_Matrix = mYZRot * mXZRot * m_Matrix;
 
 				m_chart.PrepareSquare();
 				

@@ -75,12 +75,11 @@ namespace RenreRix
             }
             set
             {
-                float w = value;
                 System.Collections.IEnumerator myEnumerator = m_list.GetEnumerator();
                 while (myEnumerator.MoveNext())
                 {
                     My3DLine i = (My3DLine)myEnumerator.Current;
-                    i.PenWidth = w;
+                    i.PenWidth = value;
                 }
             }
         }

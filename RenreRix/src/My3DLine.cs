@@ -41,8 +41,7 @@ namespace RenreRix
             }
             set
             {
-                float w = value;
-                if (w >= 1.0f && w <= 16.0f)
+                if (value >= 1.0f && value <= 16.0f)
                 {
                     m_pen.Dispose();
                     m_pen = new Pen(m_color, value);

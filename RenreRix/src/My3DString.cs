@@ -31,7 +31,6 @@ namespace RenreRix
             get{return m_font;}
             set
             {
-                m_font = null;
                 m_font = value;
             }
         }

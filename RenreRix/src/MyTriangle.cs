@@ -43,7 +43,7 @@ namespace RenreRix
                 y1l = m_LightPoint.Y - m_points[index].Y,
                 z1l = m_LightPoint.Z - m_points[index].Z;
             
-            double nx, ny, nz, dd;//normal, dot,
+            double nx, ny, nz;//normal
             nx = a; ny = b; nz = c;
             double lx = x1l, ly = y1l, lz = z1l;
 

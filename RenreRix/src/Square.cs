@@ -69,7 +69,6 @@ namespace RenreRix
             m_DimX = nX;
             m_DimY = nY;
             m_list.Clear();
-            m_points = null;
 
             m_points = new My3DPoint[m_DimX* m_DimY];
             m_colors = new Color[m_DimX* m_DimY];
@@ -110,7 +109,7 @@ namespace RenreRix
                         if(cl.R>0 || cl.G>0 || cl.B>0)
                         {
                             r+=cl.R;
-                            g+=cl.G;;
+                            g+=cl.G;
                             b+=cl.B;
                             totnum++;
                         }
@@ -122,7 +121,7 @@ namespace RenreRix
                         if(cl.R>0 || cl.G>0 || cl.B>0)
                         {
                             r+=cl.R;
-                            g+=cl.G;;
+                            g+=cl.G;
                             b+=cl.B;
                             totnum++;
                         }
@@ -138,7 +137,7 @@ namespace RenreRix
                         if(cl.R>0 || cl.G>0 || cl.B>0)
                         {
                             r+=cl.R;
-                            g+=cl.G;;
+                            g+=cl.G;
                             b+=cl.B;
                             totnum++;
                         }
@@ -152,7 +151,7 @@ namespace RenreRix
                         if(cl.R>0 || cl.G>0 || cl.B>0)
                         {
                             r+=cl.R;
-                            g+=cl.G;;
+                            g+=cl.G;
                             b+=cl.B;
                             totnum++;
                         }
@@ -164,7 +163,7 @@ namespace RenreRix
                         if(cl1.R>0 || cl1.G>0 || cl1.B>0)
                         {
                             r+=cl1.R;
-                            g+=cl1.G;;
+                            g+=cl1.G;
                             b+=cl1.B;
                             totnum++;
                         }
@@ -178,7 +177,7 @@ namespace RenreRix
                         if(cl.R>0 || cl.G>0 || cl.B>0)
                         {
                             r+=cl.R;
-                            g+=cl.G;;
+                            g+=cl.G;
                             b+=cl.B;
                             totnum++;
                         }
